@@ -31,7 +31,7 @@ namespace Transcode360.WmeBroadcastTranscoder
             // The host must be set before the profile loads below, because GetProfile reads the
             // "Path" setting from it.
             _host = host;
-            _host.WriteLog(String.Format("{0} loaded", GetName()), ErrorLevel.Info);
+            _host.WriteLog(String.Format("{0} loaded", GetName()), ErrorLevel.Information);
 
             // Each profile is loaded from disk now. If a file can't be loaded, the constructor
             // throws and the transcoder is not created.
@@ -39,7 +39,7 @@ namespace Transcode360.WmeBroadcastTranscoder
             _profile_reduced_4by3 = GetProfile("Transcode360 4by3.prx");
             _profile_reduced_16by9 = GetProfile("Transcode360 16by9.prx");
 
-            _host.WriteLog("Profiles initialized", ErrorLevel.Info);
+            _host.WriteLog("Profiles initialized", ErrorLevel.Information);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Transcode360.WmeBroadcastTranscoder
         /// <returns></returns>
         public bool Transcode(FileSource source, string bufferFolderPath, out string bufferFilePath)
         {
-            _host.WriteLog(String.Format("{0} initializing", GetName()), ErrorLevel.Info);
+            _host.WriteLog(String.Format("{0} initializing", GetName()), ErrorLevel.Information);
             try
             {
                 // Every call replaces `_encoder`, and IsTranscoding and StopTranscoding read
@@ -81,7 +81,7 @@ namespace Transcode360.WmeBroadcastTranscoder
                 // PrepareToEncode runs.
                 IWMEncProfile profile = GetProfileFromSource(source);
 
-                _host.WriteLog(String.Format("Transcoding video to WMV using profile: {0}", profile.Name), ErrorLevel.Debug);
+                _host.WriteLog(String.Format("Transcoding video to WMV using profile: {0}", profile.Name), ErrorLevel.Verbose);
 
                 sg.Profile = profile;
 
@@ -102,7 +102,7 @@ namespace Transcode360.WmeBroadcastTranscoder
                 }
 
                 _encoder.Start();
-                _host.WriteLog(String.Format("{0} starting", GetName()), ErrorLevel.Debug);
+                _host.WriteLog(String.Format("{0} starting", GetName()), ErrorLevel.Verbose);
 
                 // Polls every 100 ms until the run state leaves STOPPED, so the address is
                 // returned only after the encoder has moved on.
@@ -110,7 +110,7 @@ namespace Transcode360.WmeBroadcastTranscoder
                 {
                     System.Threading.Thread.Sleep(100);
                 }
-                _host.WriteLog(String.Format("{0} streaming", GetName()), ErrorLevel.Debug);
+                _host.WriteLog(String.Format("{0} streaming", GetName()), ErrorLevel.Verbose);
 
                 bufferFilePath = string.Format("http://{0}:{1}", _host.GetTranscoderSetting("BroadcastHost"), _host.GetTranscoderSettingAsInt("BroadcastPort", 8080));
 
@@ -129,20 +129,20 @@ namespace Transcode360.WmeBroadcastTranscoder
         /// <returns></returns>
         public TranscoderStatus IsTranscoding()
         {
-            // STOPPING counts as Finished. Any state not listed, such as an error state, reports
-            // Errored.
+            // STOPPING counts as Stopped. Any state not listed, such as an error state, reports
+            // Unknown.
             switch(_encoder.RunState)
             {
                 case WMENC_ENCODER_STATE.WMENC_ENCODER_STARTING:
                 case WMENC_ENCODER_STATE.WMENC_ENCODER_RUNNING:
                 case WMENC_ENCODER_STATE.WMENC_ENCODER_PAUSED:
                 case WMENC_ENCODER_STATE.WMENC_ENCODER_PAUSING:
-                    return TranscoderStatus.Transcoding;
+                    return TranscoderStatus.Running;
                 case WMENC_ENCODER_STATE.WMENC_ENCODER_STOPPING:
                 case WMENC_ENCODER_STATE.WMENC_ENCODER_STOPPED:
-                    return TranscoderStatus.Finished;
+                    return TranscoderStatus.Stopped;
                 default:
-                    return TranscoderStatus.Errored;
+                    return TranscoderStatus.Unknown;
             }
 
         }
@@ -157,7 +157,7 @@ namespace Transcode360.WmeBroadcastTranscoder
             // STOPPED. Reset at the end runs in both cases.
             if (_encoder.RunState != WMENC_ENCODER_STATE.WMENC_ENCODER_STOPPED)
             {
-                _host.WriteLog(String.Format("{0} stopping", GetName()), ErrorLevel.Info);
+                _host.WriteLog(String.Format("{0} stopping", GetName()), ErrorLevel.Information);
                 _encoder.Stop();
                 while (_encoder.RunState != WMENC_ENCODER_STATE.WMENC_ENCODER_STOPPED)
                 {
@@ -165,7 +165,7 @@ namespace Transcode360.WmeBroadcastTranscoder
                 }
             }
             _encoder.Reset();
-            _host.WriteLog(String.Format("{0} stopped", GetName()), ErrorLevel.Debug);
+            _host.WriteLog(String.Format("{0} stopped", GetName()), ErrorLevel.Verbose);
         }
 
         private IWMEncProfile2 GetProfile(string fileName)
@@ -176,7 +176,7 @@ namespace Transcode360.WmeBroadcastTranscoder
             IWMEncProfile2 profile = new WMEncProfile2();
             profile.LoadFromFile(path);
 
-            _host.WriteLog(String.Format("Loaded encoder profile: {0}", profile.Name), ErrorLevel.Info);
+            _host.WriteLog(String.Format("Loaded encoder profile: {0}", profile.Name), ErrorLevel.Information);
 
             return profile;
         }
