@@ -72,19 +72,19 @@ namespace Transcode360.Tests
         [Fact]
         public void Transcode_ChoosesTheProfile_ByThresholdAndRatio()
         {
-            string[][] cases = new string[][]
+            (int Width, int Height, bool Exceeded, string Profile)[] cases =
             {
-                new string[] { "1920", "1080", "false", "Transcode360" },
-                new string[] { "1920", "1080", "true", "Transcode360 16by9" },
-                new string[] { "1440", "1080", "true", "Transcode360 4by3" },
+                (1920, 1080, false, "Transcode360"),
+                (1920, 1080, true, "Transcode360 16by9"),
+                (1440, 1080, true, "Transcode360 4by3"),
             };
-            foreach (string[] c in cases)
+            foreach ((int Width, int Height, bool Exceeded, string Profile) c in cases)
             {
                 _log.GetStringBuilder().Clear();
-                Transcode("video.wmv", Int32.Parse(c[0]), Int32.Parse(c[1]), Boolean.Parse(c[2]));
+                Transcode("video.wmv", c.Width, c.Height, c.Exceeded);
                 Stop();
 
-                Assert.Contains(String.Format("profile: {0}{1}", c[3], Environment.NewLine), _log.ToString());
+                Assert.Contains(String.Format("profile: {0}{1}", c.Profile, Environment.NewLine), _log.ToString());
             }
         }
 
