@@ -17,13 +17,7 @@ namespace Transcode360.Example
                 ConsoleHost host = new ConsoleHost(args[0], "WmeBroadcastTranscoder");
                 ITranscoder transcoder = new WmeBroadcastTranscoder.WmeBroadcastTranscoder(host);
 
-                FileSource source = new FileSource();
-                source._path = args[1];
-                source._width = Int32.Parse(args[2]);
-                source._height = Int32.Parse(args[3]);
-                source._pixels = source._width * source._height;
-                source._ratio = (float)source._width / source._height;
-                source._threshold_exceeded = source._pixels > host.GetGlobalSettingAsInt("PixelThreshold", Int32.MaxValue);
+                FileSource source = CreateSource(args[1], Int32.Parse(args[2]), Int32.Parse(args[3]), host.GetGlobalSettingAsInt("PixelThreshold", Int32.MaxValue));
 
                 string address;
                 transcoder.Transcode(source, host.GetGlobalSetting("BufferPath"), out address);
@@ -44,6 +38,22 @@ namespace Transcode360.Example
                 }
                 return 1;
             }
+        }
+
+        /// <summary>
+        /// Fills a source from its path and frame size; the pixel threshold is exceeded only by a
+        /// frame of more pixels than pixelThreshold.
+        /// </summary>
+        public static FileSource CreateSource(string path, int width, int height, int pixelThreshold)
+        {
+            FileSource source = new FileSource();
+            source._path = path;
+            source._width = width;
+            source._height = height;
+            source._pixels = width * height;
+            source._ratio = (float)width / height;
+            source._threshold_exceeded = source._pixels > pixelThreshold;
+            return source;
         }
     }
 }

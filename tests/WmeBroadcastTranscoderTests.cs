@@ -63,7 +63,7 @@ namespace Transcode360.Tests
         [Fact]
         public void Transcode_ReturnsTheAddress_ThatServesTheFile()
         {
-            string address = Transcode("video.wmv", 640, 480, false);
+            string address = Transcode("video.wmv", 640, 480, 921600);
 
             Assert.Equal(String.Format("http://localhost:{0}", _port), address);
             Assert.Equal(_video, Get(address));
@@ -72,19 +72,19 @@ namespace Transcode360.Tests
         [Fact]
         public void Transcode_ChoosesTheProfile_ByThresholdAndRatio()
         {
-            (int Width, int Height, bool Exceeded, string Profile)[] cases =
+            (int Width, int Height, int Threshold, string Profile)[] cases =
             {
-                (1920, 1080, false, "Transcode360"),
-                (1920, 1080, true, "Transcode360 16by9"),
-                (1440, 1080, true, "Transcode360 4by3"),
+                (1920, 1080, 1920 * 1080, "Transcode360"),
+                (1920, 1080, 921600, "Transcode360 16by9"),
+                (1440, 1080, 921600, "Transcode360 4by3"),
             };
-            foreach ((int Width, int Height, bool Exceeded, string Profile) c in cases)
+            foreach ((int Width, int Height, int Threshold, string Profile) c in cases)
             {
                 _log.GetStringBuilder().Clear();
-                Transcode("video.wmv", c.Width, c.Height, c.Exceeded);
+                Transcode("video.wmv", c.Width, c.Height, c.Threshold);
                 Stop();
 
-                Assert.Contains(String.Format("profile: {0}{1}", c.Profile, Environment.NewLine), _log.ToString());
+                Assert.Contains(String.Format("using profile: {0}{1}", c.Profile, Environment.NewLine), _log.ToString());
             }
         }
 
@@ -93,7 +93,7 @@ namespace Transcode360.Tests
         {
             string path = Path.Combine(_folder, "missing.wmv");
 
-            Exception ex = Assert.Throws<Exception>(() => Transcode("missing.wmv", 640, 480, false));
+            Exception ex = Assert.Throws<Exception>(() => Transcode("missing.wmv", 640, 480, 921600));
 
             Assert.Equal(String.Format("WmeBroadcastTranscoder failed to transcode {0}", path), ex.Message);
             Assert.Equal("Windows Media Encoder could not decode the file.", ex.InnerException.Message);
@@ -102,7 +102,7 @@ namespace Transcode360.Tests
         [Fact]
         public void IsTranscoding_IsRunning_UntilStopTranscodingStopsTheStream()
         {
-            string address = Transcode("video.wmv", 640, 480, false);
+            string address = Transcode("video.wmv", 640, 480, 921600);
             Assert.Equal(TranscoderStatus.Running, _transcoder.IsTranscoding());
 
             Stop();
@@ -124,21 +124,15 @@ namespace Transcode360.Tests
         }
 
         /// <summary>
-        /// Fills a source as the example does and transcodes it; Dispose stops it.
+        /// Fills a source through the example and transcodes it; Dispose stops it.
         /// </summary>
-        private string Transcode(string fileName, int width, int height, bool thresholdExceeded)
+        private string Transcode(string fileName, int width, int height, int pixelThreshold)
         {
             if (_transcoder == null)
             {
                 CreateTranscoder(_profiles);
             }
-            FileSource source = new FileSource();
-            source._path = Path.Combine(_folder, fileName);
-            source._width = width;
-            source._height = height;
-            source._pixels = width * height;
-            source._ratio = (float)width / height;
-            source._threshold_exceeded = thresholdExceeded;
+            FileSource source = Program.CreateSource(Path.Combine(_folder, fileName), width, height, pixelThreshold);
             _source = source;
 
             string address;
