@@ -208,11 +208,11 @@ namespace Transcode360.WmeBroadcastTranscoder
         {
             if (source._pixels > 0)
             {
-                float urlFlv_AR_MIN = 1.7777778F;
-                float urlFlv_AR_STANDARD = 1.3333334F;
+                float AR_MIN = 1.7777778F;
+                float AR_STANDARD = 1.3333334F;
 
-                float diffMin = Math.Abs(urlFlv_AR_MIN - source._ratio);
-                float diffStandard = Math.Abs(urlFlv_AR_STANDARD - source._ratio);
+                float diffMin = Math.Abs(AR_MIN - source._ratio);
+                float diffStandard = Math.Abs(AR_STANDARD - source._ratio);
 
                 if (diffMin < diffStandard) { return true; } else { return false; }
             }
